@@ -34,6 +34,9 @@ namespace LorlaLio
 		public partial class Drawable
 		{
 			
+			// aapt resource value: 0x7f020006
+			public const int Alerta = 2130837510;
+			
 			// aapt resource value: 0x7f020000
 			public const int error = 2130837504;
 			
@@ -80,6 +83,9 @@ namespace LorlaLio
 			// aapt resource value: 0x7f06007c
 			public const int IDUsuario = 2131099772;
 			
+			// aapt resource value: 0x7f060082
+			public const int LL_loading = 2131099778;
+			
 			// aapt resource value: 0x7f060081
 			public const int LVNotificaciones = 2131099777;
 			
@@ -104,11 +110,26 @@ namespace LorlaLio
 			// aapt resource value: 0x7f060072
 			public const int Titulo = 2131099762;
 			
+			// aapt resource value: 0x7f060083
+			public const int TvDescripcion = 2131099779;
+			
+			// aapt resource value: 0x7f060084
+			public const int TvTitulo = 2131099780;
+			
+			// aapt resource value: 0x7f060085
+			public const int action_logout = 2131099781;
+			
+			// aapt resource value: 0x7f060086
+			public const int action_senddata = 2131099782;
+			
 			// aapt resource value: 0x7f060060
 			public const int buttonEnviar = 2131099744;
 			
 			// aapt resource value: 0x7f060068
 			public const int buttonLog = 2131099752;
+			
+			// aapt resource value: 0x7f060087
+			public const int buttonLogs = 2131099783;
 			
 			// aapt resource value: 0x7f060076
 			public const int buttonOK = 2131099766;
@@ -119,11 +140,17 @@ namespace LorlaLio
 			// aapt resource value: 0x7f06006e
 			public const int buttonPendientes = 2131099758;
 			
+			// aapt resource value: 0x7f060088
+			public const int buttonReportarVenta = 2131099784;
+			
 			// aapt resource value: 0x7f06006f
 			public const int buttonTramitadas = 2131099759;
 			
 			// aapt resource value: 0x7f06006c
 			public const int buttonVenta = 2131099756;
+			
+			// aapt resource value: 0x7f060089
+			public const int button_notitication_menu = 2131099785;
 			
 			// aapt resource value: 0x7f060022
 			public const int checkBox_KIT = 2131099682;
@@ -239,8 +266,26 @@ namespace LorlaLio
 			// aapt resource value: 0x7f06007b
 			public const int listView1 = 2131099771;
 			
+			// aapt resource value: 0x7f06008a
+			public const int listViewTramitadas = 2131099786;
+			
+			// aapt resource value: 0x7f06008b
+			public const int lista_PVs = 2131099787;
+			
 			// aapt resource value: 0x7f06006a
 			public const int logout = 2131099754;
+			
+			// aapt resource value: 0x7f06008c
+			public const int menu_logout = 2131099788;
+			
+			// aapt resource value: 0x7f06008d
+			public const int menu_send_log = 2131099789;
+			
+			// aapt resource value: 0x7f06008e
+			public const int productosID = 2131099790;
+			
+			// aapt resource value: 0x7f06008f
+			public const int productosNombre = 2131099791;
 			
 			// aapt resource value: 0x7f060069
 			public const int progressBar1 = 2131099753;
@@ -250,6 +295,9 @@ namespace LorlaLio
 			
 			// aapt resource value: 0x7f060001
 			public const int tableLayoutVenta = 2131099649;
+			
+			// aapt resource value: 0x7f060090
+			public const int tableLayoutVentas = 2131099792;
 			
 			// aapt resource value: 0x7f060017
 			public const int tableRow_Acreditacion = 2131099671;
@@ -350,6 +398,9 @@ namespace LorlaLio
 			// aapt resource value: 0x7f060061
 			public const int textView1 = 2131099745;
 			
+			// aapt resource value: 0x7f060091
+			public const int textView2 = 2131099793;
+			
 			// aapt resource value: 0x7f060075
 			public const int textViewDesc = 2131099765;
 			
@@ -361,6 +412,12 @@ namespace LorlaLio
 			
 			// aapt resource value: 0x7f060064
 			public const int textViewUsuario = 2131099748;
+			
+			// aapt resource value: 0x7f060092
+			public const int textView_notitication_menu_desc = 2131099794;
+			
+			// aapt resource value: 0x7f060093
+			public const int textView_notitication_menu_title = 2131099795;
 			
 			// aapt resource value: 0x7f060018
 			public const int text_Acreditacion = 2131099672;
@@ -455,6 +512,27 @@ namespace LorlaLio
 			// aapt resource value: 0x7f060036
 			public const int text_ValorSIM = 2131099702;
 			
+			// aapt resource value: 0x7f060094
+			public const int tra_btnClose = 2131099796;
+			
+			// aapt resource value: 0x7f060095
+			public const int ven_btnEnviar = 2131099797;
+			
+			// aapt resource value: 0x7f060096
+			public const int ven_checkKIT = 2131099798;
+			
+			// aapt resource value: 0x7f060097
+			public const int ven_spinnerPlan = 2131099799;
+			
+			// aapt resource value: 0x7f060098
+			public const int ven_txtFechaNacimiento = 2131099800;
+			
+			// aapt resource value: 0x7f060099
+			public const int ven_txtFechaVenciCedula = 2131099801;
+			
+			// aapt resource value: 0x7f06009a
+			public const int ven_txtIMEIKIT = 2131099802;
+			
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -477,11 +555,17 @@ namespace LorlaLio
 			// aapt resource value: 0x7f030002
 			public const int Main = 2130903042;
 			
+			// aapt resource value: 0x7f030011
+			public const int MainMenu = 2130903057;
+			
 			// aapt resource value: 0x7f030003
 			public const int Menu = 2130903043;
 			
 			// aapt resource value: 0x7f030004
 			public const int MenuMain = 2130903044;
+			
+			// aapt resource value: 0x7f030012
+			public const int MenuRowItemLayout = 2130903058;
 			
 			// aapt resource value: 0x7f030005
 			public const int MenuSendLog = 2130903045;
@@ -495,8 +579,17 @@ namespace LorlaLio
 			// aapt resource value: 0x7f030008
 			public const int Producto = 2130903048;
 			
+			// aapt resource value: 0x7f030013
+			public const int ProductosBgColor = 2130903059;
+			
+			// aapt resource value: 0x7f030014
+			public const int ProductosRow = 2130903060;
+			
 			// aapt resource value: 0x7f030009
 			public const int PV = 2130903049;
+			
+			// aapt resource value: 0x7f030015
+			public const int PVs = 2130903061;
 			
 			// aapt resource value: 0x7f03000a
 			public const int Reportar = 2130903050;
@@ -507,6 +600,9 @@ namespace LorlaLio
 			// aapt resource value: 0x7f03000c
 			public const int Selector = 2130903052;
 			
+			// aapt resource value: 0x7f030016
+			public const int selectorMenu = 2130903062;
+			
 			// aapt resource value: 0x7f03000d
 			public const int Supervisor = 2130903053;
 			
@@ -515,6 +611,15 @@ namespace LorlaLio
 			
 			// aapt resource value: 0x7f03000f
 			public const int Title = 2130903055;
+			
+			// aapt resource value: 0x7f030017
+			public const int Tramitada = 2130903063;
+			
+			// aapt resource value: 0x7f030018
+			public const int TramitadosLayout = 2130903064;
+			
+			// aapt resource value: 0x7f030019
+			public const int VentasLayout = 2130903065;
 			
 			// aapt resource value: 0x7f030010
 			public const int VerTramitadas = 2130903056;
@@ -529,6 +634,22 @@ namespace LorlaLio
 			}
 		}
 		
+		public partial class Menu
+		{
+			
+			// aapt resource value: 0x7f070000
+			public const int MainMenu = 2131165184;
+			
+			static Menu()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Menu()
+			{
+			}
+		}
+		
 		public partial class String
 		{
 			
@@ -537,6 +658,9 @@ namespace LorlaLio
 			
 			// aapt resource value: 0x7f040004
 			public const int BD = 2130968580;
+			
+			// aapt resource value: 0x7f04000a
+			public const int CARPETA = 2130968586;
 			
 			// aapt resource value: 0x7f040001
 			public const int Hello = 2130968577;
@@ -550,17 +674,35 @@ namespace LorlaLio
 			// aapt resource value: 0x7f040003
 			public const int Server = 2130968579;
 			
+			// aapt resource value: 0x7f04000b
+			public const int URLNOTIFIC = 2130968587;
+			
 			// aapt resource value: 0x7f040009
 			public const int URLUpload = 2130968585;
 			
 			// aapt resource value: 0x7f040005
 			public const int User = 2130968581;
 			
+			// aapt resource value: 0x7f04000c
+			public const int database = 2130968588;
+			
+			// aapt resource value: 0x7f04000d
+			public const int db = 2130968589;
+			
 			// aapt resource value: 0x7f040000
 			public const int library_name = 2130968576;
 			
+			// aapt resource value: 0x7f04000e
+			public const int password = 2130968590;
+			
+			// aapt resource value: 0x7f04000f
+			public const int server = 2130968591;
+			
 			// aapt resource value: 0x7f040008
 			public const int sqliteFilename = 2130968584;
+			
+			// aapt resource value: 0x7f040010
+			public const int user_code = 2130968592;
 			
 			static String()
 			{

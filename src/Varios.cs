@@ -248,10 +248,10 @@ namespace LorlaLio
                                     }
                                 }
 
-                                // This counter is only increased after a full copy, so callers can
-                                // count finished tables. Being volatile makes it visible across
-                                // threads, but the increment itself is not atomic.
-                                Varios.numTablas = Varios.numTablas + 1;
+                                // This counter is only decreased after a full copy, so callers can
+                                // wait for it to reach zero. Being volatile makes it visible across
+                                // threads, but the decrement itself is not atomic.
+                                Varios.numTablas = Varios.numTablas - 1;
                                 conn.Close();
                             }
 
@@ -308,7 +308,7 @@ namespace LorlaLio
                                     }
                                 }
 
-                                Varios.numTablas = Varios.numTablas + 1;
+                                Varios.numTablas = Varios.numTablas - 1;
                                 conn.Close();
                             }
 
@@ -369,7 +369,7 @@ namespace LorlaLio
                                     }
                                 }
 
-                                Varios.numTablas = Varios.numTablas + 1;
+                                Varios.numTablas = Varios.numTablas - 1;
                                 conn.Dispose();
                             }
                         }
@@ -896,13 +896,13 @@ namespace LorlaLio
 
           public static String[] campos = new string[]{
 				"IDPV", "IDUsuario" ,"IDSuperior" ,"FechaVenta" ,"IDProducto" ,"IDEstadoContrato" , 
-			 	"IDEstadoMovistarSL" ,"FechaIngreso" ,"FechaIncidencia" ,"FechaCancelado" ,"FechaEnvioSiglo" ,"FechaRecepcionContrato" , 
+			 	"IDEstadoCybenoSL" ,"FechaIngreso" ,"FechaIncidencia" ,"FechaCancelado" ,"FechaEnvioSiglo" ,"FechaRecepcionContrato" , 
 				"FechaEstadoFinal" ,"RUTCliente" ,"NombreCliente" ,"TlfContactoCliente" ,"Direccion" ,"Comuna" , 
 				"Acreditacion" ,"FechaNacimiento" ,"FechaVenciCedula" ,"PreChequeo" ,"IDCiclo" ,"[Plan]" , 
 				"ValorPlan" ,"IMEI" ,"Equipo" ,"ValorIMEI" ,"SIM" ,"ValorSIM" , 
 				"KIT" ,"IMEIKIT" ,"CATTributaria" ,"CODEvaluacion" ,"CODContrato" ,"CODCliente" , 
 				"CODVenta" ,"CiaDonante" ,"IDPortabilidad" ,"CODCap" ,"MantieneNum" ,"NumAbonado" , 
-				"NumBaja" ,"Observaciones" ,"IDCATTributaria" ,"IDEstadoMovistar" ,"IDEstadoVisadoReg", "ObservacionesMS"
+				"NumBaja" ,"Observaciones" ,"IDCATTributaria" ,"IDEstadoCybeno" ,"IDEstadoVisadoReg", "ObservacionesMS"
 						};
     }
 }
