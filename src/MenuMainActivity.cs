@@ -164,6 +164,10 @@ namespace LorlaLio
 
                 });
             }
+            else
+            {
+                OcultarBotonPendientes();
+            }
 		}
 
 		/// <summary>

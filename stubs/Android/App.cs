@@ -20,7 +20,8 @@ namespace Android.App
     public static class ActivityThread
     {
         static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
-        static readonly List<string> printed = new List<string>();
+        static readonly List<string> timeline = new List<string>();
+        static string lastScreen;
         static Thread thread;
         static int pending;
 
@@ -28,6 +29,8 @@ namespace Android.App
         public static string ResourcesFolder { get; private set; }
         public static string PackageName { get; private set; }
         public static TextWriter Screen = Console.Out;
+        /// <summary>Renders what the screen shows; kept after each piece of UI work that changes it.</summary>
+        public static Func<string> Snapshot;
         public static readonly List<Activity> Stack = new List<Activity>();
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
         public static readonly List<Notification> Notifications = new List<Notification>();
@@ -36,7 +39,7 @@ namespace Android.App
         public static void Load(Assembly app)
         {
             App = app;
-            var folder = Path.GetDirectoryName(app.Location);
+            var folder = Path.GetDirectoryName(new Uri(app.CodeBase).LocalPath);
             ResourcesFolder = Path.Combine(folder, "Resources");
             PackageName = (string)XElement.Load(Path.Combine(folder, "Properties", "AndroidManifest.xml")).Attribute("package");
         }
@@ -57,7 +60,11 @@ namespace Android.App
             {
                 try { work(); }
                 catch (Exception e) { Print("[crash] " + e); }
-                finally { Interlocked.Decrement(ref pending); }
+                finally
+                {
+                    TakeSnapshot();
+                    Interlocked.Decrement(ref pending);
+                }
             }
         }
 
@@ -91,19 +98,35 @@ namespace Android.App
 
         public static void Print(string line)
         {
-            lock (Screen)
+            lock (timeline)
             {
-                printed.Add(line);
+                timeline.Add(line);
                 Screen.WriteLine(line);
                 Screen.Flush();
             }
         }
 
-        public static int PrintedCount { get { lock (Screen) return printed.Count; } }
-
-        public static bool PrintedSince(int index, string text)
+        static void TakeSnapshot()
         {
-            lock (Screen) return printed.Skip(index).Any(l => l.Contains(text));
+            var screen = Snapshot?.Invoke();
+            lock (timeline)
+                if (screen != null && screen != lastScreen)
+                    timeline.Add(lastScreen = screen);
+        }
+
+        /// <summary>What was printed and shown, in order.</summary>
+        public static int TimelineCount { get { lock (timeline) return timeline.Count; } }
+
+        /// <summary>The first entry from that index on that holds the text, else -1.</summary>
+        public static int Find(int index, string text)
+        {
+            lock (timeline)
+            {
+                for (int i = index; i < timeline.Count; i++)
+                    if (timeline[i].Contains(text))
+                        return i;
+                return lastScreen != null && lastScreen.Contains(text) ? timeline.Count - 1 : -1;
+            }
         }
 
         public static Activity Top { get { return Stack.LastOrDefault(); } }

@@ -18,12 +18,13 @@ namespace Device
 {
     public static class Program
     {
-        static int mark;
+        static int cursor;
 
         public static void Main(string[] args)
         {
-            Console.OutputEncoding = new System.Text.UTF8Encoding(false);
+            Console.InputEncoding = Console.OutputEncoding = new System.Text.UTF8Encoding(false);
             ActivityThread.Screen = Console.Out;
+            ActivityThread.Snapshot = () => string.Join("\n", Screen());
             ActivityThread.Start(Assembly.Load("LorlaLio"));
             ActivityThread.WaitIdle();
             string line;
@@ -32,7 +33,7 @@ namespace Device
                 if (line.Trim().Length == 0)
                     continue;
                 if (Console.IsInputRedirected)
-                    lock (ActivityThread.Screen) ActivityThread.Screen.WriteLine("> " + line.Trim());
+                    Console.WriteLine("> " + line.Trim());
                 try
                 {
                     Run(line.Trim().Split(new[] { ' ' }, 3));
@@ -52,25 +53,26 @@ namespace Device
                 Wait(string.Join(" ", words.Skip(1)));
                 return;
             }
-            mark = ActivityThread.PrintedCount;
+            cursor = ActivityThread.TimelineCount;
             ActivityThread.Invoke(() => Command(words));
             ActivityThread.WaitIdle();
         }
 
-        /// <summary>Waits until the text is on screen or was printed since the last command, 30 s at most.</summary>
+        /// <summary>
+        /// Waits until the text is on screen or printed, 30 s at most: since the last command, or
+        /// after what the wait before it found, so that waits in a row follow the order of events.
+        /// </summary>
         static void Wait(string text)
         {
             var until = DateTime.UtcNow.AddSeconds(30);
-            while (!ActivityThread.PrintedSince(mark, text))
+            int found;
+            while ((found = ActivityThread.Find(cursor, text)) < 0)
             {
-                var screen = "";
-                ActivityThread.Invoke(() => screen = string.Join("\n", Screen()));
-                if (screen.Contains(text))
-                    return;
                 if (DateTime.UtcNow > until)
                     throw new TimeoutException("timed out waiting for: " + text);
-                Thread.Sleep(50);
+                Thread.Sleep(20);
             }
+            cursor = Math.Max(cursor, found + 1);
         }
 
         static Activity Top

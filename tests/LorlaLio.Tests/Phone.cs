@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Mono.Data.Sqlite;
 using SqlServerStub;
@@ -18,7 +19,7 @@ namespace LorlaLio.Tests
     public abstract class DeviceTest : IDisposable
     {
         protected static readonly string[] Login = { "type editTextUsuario vendedor1", "type editTextPass clave1", "tap buttonLog", "wait [activity] PVsActivity" };
-        protected static readonly string[] MenuReady = { "wait [activity] MenuMainActivity", "wait buttonReportarVenta Button \"" };
+        protected static readonly string[] MenuReady = { "wait [activity] MenuMainActivity", "wait buttonReportarVenta Button (disabled)", "wait buttonReportarVenta Button \"" };
         protected readonly string Home = Folder();
         protected readonly Server Server = new Server(Folder());
 
@@ -46,10 +47,8 @@ namespace LorlaLio.Tests
             start.EnvironmentVariables["TZ"] = timeZone;
             using (var device = Process.Start(start))
             {
-                foreach (var part in commands)
-                    device.StandardInput.Write(string.Join("\n", part) + "\n");
-                device.StandardInput.Write("quit\n");
-                device.StandardInput.Close();
+                using (var input = new StreamWriter(device.StandardInput.BaseStream, new UTF8Encoding(false)))
+                    input.Write(string.Join("\n", commands.SelectMany(c => c)) + "\nquit\n");
                 var output = device.StandardOutput.ReadToEnd();
                 device.WaitForExit();
                 Assert.DoesNotContain("[crash]", output);
