@@ -52,12 +52,7 @@ namespace LorlaLio
                     }));
                     break;
                 case Resource.Id.LogOut:
-                    ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() =>
-                    {
-                        Varios.SetConfig("Logged", "false");
-                    }));
-                    // The relaunch is started before the queued write of "Logged" = false is
-                    // guaranteed to have run.
+                    Varios.SetConfig("Logged", "false");
                     StartActivity(typeof(MainActivity));
                     break;
             }

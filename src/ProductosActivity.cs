@@ -57,12 +57,8 @@ namespace LorlaLio
                     }));
                     break;
                 case Resource.Id.LogOut:
-                    ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() =>
-                    {
-                        Varios.SetConfig("Logged", "false");
-                    }));
-                    // Closes this screen and returns to login; the "Logged" flag is cleared
-                    // asynchronously.
+                    Varios.SetConfig("Logged", "false");
+                    // Closes this screen and returns to login.
                     Finish();
                     StartActivity(typeof(MainActivity));
                     break;

@@ -68,9 +68,7 @@ namespace LorlaLio
                     ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() => Varios.SendLog()));
                     break;
                 case Resource.Id.action_logout:
-                    // The flag is cleared asynchronously, so it may still read "true" for a moment
-                    // after this screen has closed.
-                    ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() => Varios.SetConfig("Logged", "false")));
+                    Varios.SetConfig("Logged", "false");
                     Finish();
                     StartActivity(typeof(MainActivity));
                     break;

@@ -524,7 +524,7 @@ namespace LorlaLio
                     ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() => Varios.SendLog()));
                     break;
                 case Resource.Id.action_logout:
-                    ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() => Varios.SetConfig("Logged", "false")));
+                    Varios.SetConfig("Logged", "false");
                     Finish();
                     StartActivity(typeof(MainActivity));
                     break;

@@ -21,6 +21,7 @@ namespace Android.App
     {
         static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         static readonly List<string> timeline = new List<string>();
+        static readonly HashSet<int> screens = new HashSet<int>();
         static string lastScreen;
         static Thread thread;
         static int pending;
@@ -111,20 +112,27 @@ namespace Android.App
             var screen = Snapshot?.Invoke();
             lock (timeline)
                 if (screen != null && screen != lastScreen)
+                {
+                    screens.Add(timeline.Count);
                     timeline.Add(lastScreen = screen);
+                }
         }
 
         /// <summary>What was printed and shown, in order.</summary>
         public static int TimelineCount { get { lock (timeline) return timeline.Count; } }
 
-        /// <summary>The first entry from that index on that holds the text, else -1.</summary>
-        public static int Find(int index, string text)
+        /// <summary>
+        /// The first entry that holds the text: a line printed from that index on, or a screen
+        /// shown from the screen index on (or the screen shown now); else -1.
+        /// </summary>
+        public static int Find(int index, int screenIndex, string text, out bool shown)
         {
             lock (timeline)
             {
                 for (int i = index; i < timeline.Count; i++)
-                    if (timeline[i].Contains(text))
+                    if ((shown = screens.Contains(i)) ? i >= screenIndex && timeline[i].Contains(text) : timeline[i].Contains(text))
                         return i;
+                shown = true;
                 return lastScreen != null && lastScreen.Contains(text) ? timeline.Count - 1 : -1;
             }
         }

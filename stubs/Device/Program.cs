@@ -18,7 +18,7 @@ namespace Device
 {
     public static class Program
     {
-        static int cursor;
+        static int mark, cursor;
 
         public static void Main(string[] args)
         {
@@ -53,26 +53,29 @@ namespace Device
                 Wait(string.Join(" ", words.Skip(1)));
                 return;
             }
-            cursor = ActivityThread.TimelineCount;
+            mark = cursor = ActivityThread.TimelineCount;
             ActivityThread.Invoke(() => Command(words));
             ActivityThread.WaitIdle();
         }
 
         /// <summary>
-        /// Waits until the text is on screen or printed, 30 s at most: since the last command, or
-        /// after what the wait before it found, so that waits in a row follow the order of events.
+        /// Waits until the text is printed or on screen since the last command, 30 s at most; a
+        /// screen must come after the screen that the wait before it found, so that waits for
+        /// screens in a row follow the order in which they were shown.
         /// </summary>
         static void Wait(string text)
         {
             var until = DateTime.UtcNow.AddSeconds(30);
             int found;
-            while ((found = ActivityThread.Find(cursor, text)) < 0)
+            bool shown;
+            while ((found = ActivityThread.Find(mark, cursor, text, out shown)) < 0)
             {
                 if (DateTime.UtcNow > until)
                     throw new TimeoutException("timed out waiting for: " + text);
                 Thread.Sleep(20);
             }
-            cursor = Math.Max(cursor, found + 1);
+            if (shown)
+                cursor = Math.Max(cursor, found + 1);
         }
 
         static Activity Top
