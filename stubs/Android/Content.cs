@@ -235,8 +235,6 @@ namespace Android.Content.Res
 
         public string GetResourceEntryName(int id) { return Entry(id).Value; }
 
-        public string GetResourceTypeName(int id) { return Entry(id).Key; }
-
         public int GetIdentifier(string name, string defType, string defPackage)
         {
             Load();

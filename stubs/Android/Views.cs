@@ -39,8 +39,6 @@ namespace Android.Views
 
         public bool HasFocus { get { return Root.focused == this; } }
 
-        public bool HasOnClickListeners { get { return Click != null; } }
-
         public bool RequestFocus()
         {
             if (!Focusable)
