@@ -88,13 +88,11 @@ namespace Android.Content
 
         public ICollection<string> Categories { get; } = new List<string>();
 
-        public ActivityFlags Flags { get; private set; }
-
         public Bundle Extras { get { return extras; } }
 
         public Intent AddCategory(string category) { Categories.Add(category); return this; }
 
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent AddFlags(ActivityFlags flags) { return this; }
 
         public Intent PutExtra(string name, string value)
         {

@@ -20,6 +20,7 @@ namespace LorlaLio.Tests
     {
         protected static readonly string[] Login = { "type editTextUsuario vendedor1", "type editTextPass clave1", "tap buttonLog", "wait [activity] PVsActivity" };
         protected static readonly string[] MenuReady = { "wait [activity] MenuMainActivity", "wait buttonReportarVenta Button (disabled)", "wait buttonReportarVenta Button \"" };
+        protected static readonly string[] ToMenu = Login.Concat(new[] { "row lista_PVs 0" }).Concat(MenuReady).ToArray();
         protected readonly string Home = Folder();
         protected readonly Server Server = new Server(Folder());
 

@@ -7,8 +7,6 @@ namespace LorlaLio.Tests
 {
     public class SaleTests : DeviceTest
     {
-        static readonly string[] ToMenu = Login.Concat(new[] { "row lista_PVs 0" }).Concat(MenuReady).ToArray();
-
         static string[] Product(int row) { return Do("tap buttonReportarVenta", "row listView1 " + row, "wait [activity] VentasActivity"); }
 
         string Local { get { return Path.Combine(Home, "LorlaLio.db3"); } }

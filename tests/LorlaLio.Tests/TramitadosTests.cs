@@ -8,8 +8,6 @@ namespace LorlaLio.Tests
 {
     public class TramitadosTests : DeviceTest
     {
-        static readonly string[] ToMenu = Login.Concat(new[] { "row lista_PVs 0" }).Concat(MenuReady).ToArray();
-
         void Sale(string cliente, int daysAgo)
         {
             var fecha = DateTime.Now.AddDays(-daysAgo).ToString("dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
