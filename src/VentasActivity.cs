@@ -49,13 +49,13 @@ namespace LorlaLio
         private void OnFechaNacimientoSet(object sender, DatePickerDialog.DateSetEventArgs e)
         {
             FechaNacimiento = e.Date;
-            editText_FechaNacimiento.Text = FechaNacimiento.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            editText_FechaNacimiento.Text = FechaNacimiento.ToString("dd/MM/yyyy");
             editText_FechaNacimiento.Error = null;
         }
         private void OnFechaVenciCedulaSet(object sender, DatePickerDialog.DateSetEventArgs e)
         {
             FechaVenciCedula = e.Date;
-            editText_FechaVenciCedula.Text = FechaVenciCedula.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            editText_FechaVenciCedula.Text = FechaVenciCedula.ToString("dd/MM/yyyy");
             editText_FechaVenciCedula.Error = null;
         }
         protected override Dialog OnCreateDialog(int id)

@@ -38,7 +38,7 @@ namespace LorlaLio.Tests
             Assert.Equal("2", column("IDProducto"));
             Assert.Equal("1", column("IDEstadoContrato"));
             Assert.Equal("Ana Rojas", column("NombreCliente"));
-            Assert.Equal("17/05/1990", column("FechaNacimiento"));
+            Assert.Equal("17-05-1990", column("FechaNacimiento"));
             Assert.Equal("2", column("IDCiclo"));
             Assert.Equal("1", column("KIT"));
             Assert.Equal("356938035643809", column("IMEIKIT"));
