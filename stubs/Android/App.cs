@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Android.Content;
 using Android.OS;
@@ -90,7 +91,10 @@ namespace Android.App
                 throw error;
         }
 
-        /// <summary>Waits until the UI thread has nothing left to do.</summary>
+        /// <summary>Counts work done off the UI thread that WaitIdle waits for.</summary>
+        internal static void Busy(int change) { Interlocked.Add(ref pending, change); }
+
+        /// <summary>Waits until the UI thread and the services have nothing left to do.</summary>
         public static void WaitIdle()
         {
             while (Volatile.Read(ref pending) > 0)
@@ -270,23 +274,24 @@ namespace Android.App
         internal abstract void Start(Intent intent);
     }
 
-    /// <summary>Handles each intent on a worker thread, one at a time.</summary>
+    /// <summary>Handles each intent on a worker thread, one at a time, in the order they came.</summary>
     public abstract class IntentService : Service
     {
         static readonly object worker = new object();
+        static Task last = Task.CompletedTask;
 
         protected abstract void OnHandleIntent(Intent intent);
 
         internal override void Start(Intent intent)
         {
-            ThreadPool.QueueUserWorkItem(o =>
-            {
-                lock (worker)
+            ActivityThread.Busy(1);
+            lock (worker)
+                last = last.ContinueWith(t =>
                 {
                     try { OnHandleIntent(intent); }
                     catch (Exception e) { ActivityThread.Print("[crash] " + e); }
-                }
-            });
+                    finally { ActivityThread.Busy(-1); }
+                });
         }
     }
 

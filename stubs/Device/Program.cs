@@ -173,6 +173,9 @@ namespace Device
                 case "push":
                     Push(string.Join(" ", words.Skip(1)));
                     break;
+                case "gcm":
+                    RegistrationCallback(words);
+                    break;
                 case "wifi":
                     ConnectivityManager.WifiConnected = words[1] == "on";
                     ActivityThread.Print("[wifi] " + words[1]);
@@ -180,6 +183,19 @@ namespace Device
                 default:
                     throw new InvalidOperationException("unknown command " + words[0]);
             }
+        }
+
+        /// <summary>GCM's registration callback: the device was unregistered, or registering failed with the error id.</summary>
+        static void RegistrationCallback(string[] words)
+        {
+            var intent = new Intent(Gcm.Client.Constants.INTENT_FROM_GCM_REGISTRATION_CALLBACK).AddCategory(Application.Context.PackageName);
+            if (words.Length == 2 && words[1] == "unregistered")
+                intent.PutExtra(Gcm.Client.Constants.EXTRA_UNREGISTERED, Application.Context.PackageName);
+            else if (words.Length == 3 && words[1] == "error")
+                intent.PutExtra(Gcm.Client.Constants.EXTRA_ERROR, words[2]);
+            else
+                throw new InvalidOperationException("gcm unregistered or gcm error <errorId>");
+            Application.Context.SendBroadcast(intent);
         }
 
         /// <summary>A GCM message with the key=value pairs as extras; a word without '=' continues the value before it.</summary>

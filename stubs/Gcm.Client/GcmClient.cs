@@ -1,6 +1,7 @@
 // Stand-in for the GCM client library and Google's push service (not the real ones): registration
 // hands out an id kept on the device and delivers it to the app's receiver; messages reach the app
-// through the same receiver, whose service calls OnRegistered and OnMessage off the UI thread.
+// through the same receiver, whose service calls OnRegistered and OnMessage off the UI thread. The
+// registration callback can also say that the device was unregistered, or that registering failed.
 using System;
 using System.Linq;
 using Android.App;
@@ -14,6 +15,9 @@ namespace Gcm.Client
         public const string INTENT_FROM_GCM_MESSAGE = "com.google.android.c2dm.intent.RECEIVE";
         public const string INTENT_FROM_GCM_LIBRARY_RETRY = "com.google.android.gcm.intent.RETRY";
         public const string EXTRA_REGISTRATION_ID = "registration_id";
+        public const string EXTRA_UNREGISTERED = "unregistered";
+        public const string EXTRA_ERROR = "error";
+        public const string ERROR_SERVICE_NOT_AVAILABLE = "SERVICE_NOT_AVAILABLE";
     }
 
     public class Resource
@@ -59,6 +63,11 @@ namespace Gcm.Client
         {
             return context.GetSharedPreferences(Preferences, FileCreationMode.Private).GetString(RegistrationId, "");
         }
+
+        internal static void ClearRegistrationId(Context context)
+        {
+            context.GetSharedPreferences(Preferences, FileCreationMode.Private).Edit().PutString(RegistrationId, "").Commit();
+        }
     }
 
     /// <summary>Hands each GCM broadcast on to the app's service T.</summary>
@@ -74,7 +83,9 @@ namespace Gcm.Client
 
     public abstract class GcmServiceBase : IntentService
     {
-        protected GcmServiceBase(params string[] senderIds) { }
+        readonly string[] senderIds;
+
+        protected GcmServiceBase(params string[] senderIds) { this.senderIds = senderIds; }
 
         protected abstract void OnRegistered(Context context, string registrationId);
         protected abstract void OnUnRegistered(Context context, string registrationId);
@@ -86,9 +97,33 @@ namespace Gcm.Client
         protected override void OnHandleIntent(Intent intent)
         {
             if (intent.Action == Constants.INTENT_FROM_GCM_REGISTRATION_CALLBACK)
-                OnRegistered(this, intent.GetStringExtra(Constants.EXTRA_REGISTRATION_ID));
+                OnRegistrationCallback(intent);
             else if (intent.Action == Constants.INTENT_FROM_GCM_MESSAGE)
                 OnMessage(this, intent);
+        }
+
+        /// <summary>
+        /// An error that only says the service can't be reached now is retried when the app agrees;
+        /// unregistering hands on the id the device kept and forgets it.
+        /// </summary>
+        void OnRegistrationCallback(Intent intent)
+        {
+            var error = intent.GetStringExtra(Constants.EXTRA_ERROR);
+            if (error == Constants.ERROR_SERVICE_NOT_AVAILABLE)
+            {
+                if (OnRecoverableError(this, error))
+                    GcmClient.Register(this, senderIds);
+            }
+            else if (error != null)
+                OnError(this, error);
+            else if (intent.GetStringExtra(Constants.EXTRA_UNREGISTERED) != null)
+            {
+                var registrationId = GcmClient.GetRegistrationId(this);
+                GcmClient.ClearRegistrationId(this);
+                OnUnRegistered(this, registrationId);
+            }
+            else
+                OnRegistered(this, intent.GetStringExtra(Constants.EXTRA_REGISTRATION_ID));
         }
     }
 }

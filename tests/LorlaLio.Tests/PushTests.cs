@@ -20,6 +20,15 @@ namespace LorlaLio.Tests
         }
 
         [Fact]
+        public void UnregistrationTakesTheDeviceOffTheServer()
+        {
+            Run(Login, Do("gcm unregistered"), LeaveToLogin);
+
+            Assert.Equal(0L, Scalar(Server.DatabasePath, "SELECT count(*) FROM GCMDevices"));
+            Assert.Equal("", (string)XElement.Load(Path.Combine(Home, "shared_prefs", "com.google.android.gcm.xml")).Element("string"));
+        }
+
+        [Fact]
         public void AMessageIsNotifiedAndOpensItsScreen()
         {
             var output = Run(Login, Do("push message=Hola equipo zona=norte", "wait [notification]", "notification",
