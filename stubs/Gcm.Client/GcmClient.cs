@@ -47,12 +47,11 @@ namespace Gcm.Client
         /// <summary>Obtains the device's registration id for the senders, keeps it and delivers it to the app.</summary>
         public static void Register(Context context, params string[] senderIds)
         {
-            var prefs = context.GetSharedPreferences(Preferences, FileCreationMode.Private);
-            var id = prefs.GetString(RegistrationId, "");
+            var id = GetRegistrationId(context);
             if (id.Length == 0)
             {
                 id = "APA91" + Guid.NewGuid().ToString("N");
-                prefs.Edit().PutString(RegistrationId, id).Commit();
+                SetRegistrationId(context, id);
             }
             var intent = new Intent(Constants.INTENT_FROM_GCM_REGISTRATION_CALLBACK).AddCategory(context.PackageName);
             intent.PutExtra(Constants.EXTRA_REGISTRATION_ID, id);
@@ -64,9 +63,9 @@ namespace Gcm.Client
             return context.GetSharedPreferences(Preferences, FileCreationMode.Private).GetString(RegistrationId, "");
         }
 
-        internal static void ClearRegistrationId(Context context)
+        internal static void SetRegistrationId(Context context, string id)
         {
-            context.GetSharedPreferences(Preferences, FileCreationMode.Private).Edit().PutString(RegistrationId, "").Commit();
+            context.GetSharedPreferences(Preferences, FileCreationMode.Private).Edit().PutString(RegistrationId, id).Commit();
         }
     }
 
@@ -119,7 +118,7 @@ namespace Gcm.Client
             else if (intent.GetStringExtra(Constants.EXTRA_UNREGISTERED) != null)
             {
                 var registrationId = GcmClient.GetRegistrationId(this);
-                GcmClient.ClearRegistrationId(this);
+                GcmClient.SetRegistrationId(this, "");
                 OnUnRegistered(this, registrationId);
             }
             else
