@@ -116,7 +116,7 @@ namespace LorlaLio
 			if (intent != null && intent.Extras != null)
 			{
 				foreach (var key in intent.Extras.KeySet())
-					sb.AppendLine(key + "=" + intent.Extras.Get(key).ToString());
+					sb.AppendLine(key + "=" + intent.Extras.Get(key));
 			}
 			
 			// Store the message
@@ -125,8 +125,8 @@ namespace LorlaLio
 			edit.PutString("last_msg", sb.ToString());
 			edit.Commit();
 			
-			// Assumes the push payload carries a "message" extra; without it this line throws.
-			createNotification("Cylato", intent.Extras.Get("message").ToString());
+			// A payload without a "message" extra is notified with no text.
+			createNotification("Cylato", intent.Extras.GetString("message"));
 		}
 		
 		protected override bool OnRecoverableError(Context context, string errorId)
@@ -148,9 +148,9 @@ namespace LorlaLio
 			Intent intent = new Intent(this, typeof(NotificationActivity));
 			intent.PutExtras(extras);
 			intent.AddFlags (ActivityFlags.NewTask);
-			// The title's hash is the request code, so notifications with the same title share and
-			// overwrite one pending intent's extras.
-			return PendingIntent.GetActivity(this, title.GetHashCode(), intent, 0);
+			// The title's hash is the request code, so notifications with the same title share one
+			// pending intent, whose extras each new notification replaces.
+			return PendingIntent.GetActivity(this, title.GetHashCode(), intent, PendingIntentFlags.UpdateCurrent);
 		}
 
 		private void createNotification(string title, string desc)

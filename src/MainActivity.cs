@@ -44,12 +44,11 @@ namespace LorlaLio
             switch (item.ItemId)
             {
                 case Resource.Id.SendLog:
-                    // The worker only hands the call back to the UI thread, so the log is sent on
-                    // the UI thread.
-                    ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() =>
+                    // The log is sent on a pool thread, off the UI thread.
+                    ThreadPool.QueueUserWorkItem(o =>
                     {
                         Varios.SendLog();
-                    }));
+                    });
                     break;
                 case Resource.Id.LogOut:
                     Varios.SetConfig("Logged", "false");
@@ -88,8 +87,8 @@ namespace LorlaLio
                 try
                 {
                     // FechaLogin is written at login as server time plus DiferenciaHorasGMT, in
-                    // dd/MM/yyyy HH:mm:ss format.
-                    DateTime FechaLogin = Convert.ToDateTime(Varios.GetConfig("FechaLogin"));
+                    // dd/MM/yyyy HH:mm:ss format, and read back with that format.
+                    DateTime FechaLogin = DateTime.ParseExact(Varios.GetConfig("FechaLogin"), "dd/MM/yyyy HH:mm:ss", null);
 
                     if (DateTime.UtcNow.Date == FechaLogin.Date && Convert.ToBoolean(Varios.GetConfig("Logged")))
                     {
@@ -218,11 +217,11 @@ namespace LorlaLio
                                     // summer time gives 12:00 local, then 12 - 1 - 1 = 10:00.
                                     if (!localTimeZone.IsDaylightSavingTime(DateTime.Now))
                                     {
-                                        localDateTime = localDateTime.AddHours(-localTimeZone.BaseUtcOffset.Hours);
+                                        localDateTime = localDateTime.Add(-localTimeZone.BaseUtcOffset);
                                     }
                                     else
                                     {
-                                        localDateTime = localDateTime.AddHours(-localTimeZone.BaseUtcOffset.Hours - 1);
+                                        localDateTime = localDateTime.Add(-localTimeZone.BaseUtcOffset).AddHours(-1);
                                     }
 
                                     // Same adjustment for Europe/Amsterdam; holidayEveDateTime is
@@ -284,6 +283,7 @@ namespace LorlaLio
 
                                         //Comprobación de estado de la BBDD
                                         new LorlaLio.Datos.BDRepo(ref MainActivity.EstadoBBDD);
+                                        bool cargaOK = false;
 
                                         if (MainActivity.EstadoBBDD)
                                         {
@@ -300,8 +300,7 @@ namespace LorlaLio
 
                                             int DiferenciaGMT = Convert.ToInt32(Varios.GetConfigServer("DiferenciaHorasGMT"));
                                             // FechaLogin is saved in this fixed format because
-                                            // checkLogadoHoy reads it back with
-                                            // Convert.ToDateTime.
+                                            // checkLogadoHoy reads it back with the same format.
                                             String Fecha = user.FechaServer.AddHours(DiferenciaGMT).ToString("dd/MM/yyyy HH:mm:ss");
 
                                             Varios.SetConfig("FechaLogin", Fecha);
@@ -313,6 +312,7 @@ namespace LorlaLio
 
                                             //Espera hasta que termina la carga
                                             while (Varios.numTablas != 0 && !Varios.errorLoadData) ;
+                                            cargaOK = !Varios.errorLoadData;
 
 
                                             //Registro GCM Device - Necesario para recibir notificaciones
@@ -365,8 +365,8 @@ namespace LorlaLio
 
 
                                         // This is queued after whichever branch ran above, so the
-                                        // form is re-enabled and the welcome toast is shown even
-                                        // after a load or database error.
+                                        // form is re-enabled; the welcome toast is shown only when
+                                        // the database and the tables loaded.
                                         ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() =>
                                         {
 
@@ -377,7 +377,8 @@ namespace LorlaLio
                                             edPass.Text = "";
                                             edProgressBar.Visibility = Android.Views.ViewStates.Invisible;
                                             LLLog.Visibility = Android.Views.ViewStates.Visible;
-                                            Toast.MakeText(this, "¡Bienvenido " + user.NomApe + "!", ToastLength.Long).Show();
+                                            if (cargaOK)
+                                                Toast.MakeText(this, "¡Bienvenido " + user.NomApe + "!", ToastLength.Long).Show();
                                         }));
                                     }
                                     else

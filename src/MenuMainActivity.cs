@@ -23,12 +23,13 @@ namespace LorlaLio
 		{
 			base.OnCreate(bundle);
 
-			// An activity opened while logged out sends the user back to login; execution
-			// continues after Finish, so the layout below still loads.
+			// An activity opened while logged out sends the user back to login and loads nothing
+			// more.
 			if( ! Convert.ToBoolean (Varios.GetConfig("Logged") ))
 			{
 				Finish();
 				StartActivity (typeof(MainActivity));
+				return;
 			}
 
 			SetContentView(Resource.Layout.Menu);
@@ -203,11 +204,8 @@ namespace LorlaLio
 			{
 					ThreadPool.QueueUserWorkItem(o =>
 				{
-					RunOnUiThread(() =>{
-						// This lambda runs on the UI thread, so the log send blocks the screen
-						// while it runs.
-						Varios.SendLog();
-					});
+					// The log is sent on the pool thread, so the screen does not wait for it.
+					Varios.SendLog();
 				});
 
 			}

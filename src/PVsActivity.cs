@@ -22,6 +22,7 @@ namespace LorlaLio
 			{
 				Finish();
 				StartActivity (typeof(MainActivity));
+				return;
 			}
 
 			SetContentView(Resource.Layout.PVs);
@@ -52,11 +53,8 @@ namespace LorlaLio
 			{
 					ThreadPool.QueueUserWorkItem(o =>
 				{
-					RunOnUiThread(() =>{
-						// The log send runs on the UI thread even though it is queued from the
-						// pool.
-						Varios.SendLog();
-					});
+					// The log is sent on the pool thread, off the UI thread.
+					Varios.SendLog();
 				});
 
 			}

@@ -25,6 +25,7 @@ namespace LorlaLio
             {
                 Finish();
                 StartActivity(typeof(MainActivity));
+                return;
             }
 
             SetContentView(Resource.Layout.Reportar);
@@ -51,10 +52,10 @@ namespace LorlaLio
             switch (item.ItemId)
             {
                 case Resource.Id.SendLog:
-                    ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() =>
+                    ThreadPool.QueueUserWorkItem(o =>
                     {
                         Varios.SendLog();
-                    }));
+                    });
                     break;
                 case Resource.Id.LogOut:
                     Varios.SetConfig("Logged", "false");

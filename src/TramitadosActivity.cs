@@ -22,11 +22,12 @@ namespace LorlaLio
             base.OnCreate(bundle);
 
             // A logged-out user is sent back to the login screen; Finish does not stop OnCreate,
-            // so the layout below is still built.
+            // so it returns before the layout is built.
             if (!Convert.ToBoolean(Varios.GetConfig("Logged")))
             {
                 Finish();
                 StartActivity(typeof(MainActivity));
+                return;
             }
 
             SetContentView(Resource.Layout.TramitadosLayout);
@@ -63,9 +64,8 @@ namespace LorlaLio
             switch (item.ItemId)
             {
                 case Resource.Id.action_senddata:
-                    // The work is queued and then marshalled back to the UI thread, so SendLog
-                    // runs on the UI thread.
-                    ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() => Varios.SendLog()));
+                    // The work is queued, so SendLog runs on a pool thread, off the UI thread.
+                    ThreadPool.QueueUserWorkItem(o => Varios.SendLog());
                     break;
                 case Resource.Id.action_logout:
                     Varios.SetConfig("Logged", "false");

@@ -618,6 +618,7 @@ namespace LorlaLio
 							catch (System.Exception ex)
 								{
 								WriteLog("Error -  INSERT SQLSERVER Venta - " + ex.Message.ToString());
+								sRes = "Error - ENVIANDO VENTA AL SERVIDOR.";
 								}
 						}
 						reader.Close();
@@ -655,13 +656,15 @@ namespace LorlaLio
 			if(file.Name.Contains(".txt")| file.Name.Contains(".db3"))
 					{
 			        //Create a new WebClient instance.
-			        WebClient myWebClient = new WebClient();
+			        using (WebClient myWebClient = new WebClient())
+			        {
 					string localFile = Path.Combine(path, file.Name.ToString());
 			        //Upload the file to the URI.
 			        //The 'UploadFile(uriString,fileName)' method implicitly uses HTTP POST method.
 			        byte[] myResponseBuffer = myWebClient.UploadFile(url, localFile);
 			        //Decode and display the response.
 			        System.Console.WriteLine("\nResponse Received.The contents of the file uploaded are:\n{0}", System.Text.Encoding.ASCII.GetString(myResponseBuffer));
+			        }
 					}
 		    } 
         

@@ -163,13 +163,15 @@ namespace LorlaLio
                 }
             }
 
-            // Any field whose input type includes Date must parse as a date, using the current
-            // culture.
+            // Any field whose input type includes Date must parse as a date: in the day-first form
+            // that the date pickers write, or else as the current culture reads it.
             if (ed.Text.Length > 0 && ed.InputType.ToString().Contains("Date"))
             {
                 try
                 {
-                    Convert.ToDateTime(ed.Text);
+                    DateTime fecha;
+                    if (!DateTime.TryParseExact(ed.Text, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out fecha))
+                        Convert.ToDateTime(ed.Text);
                 }
                 catch (Exception)
                 {
@@ -200,6 +202,7 @@ namespace LorlaLio
             {
                 Finish();
                 StartActivity(typeof(MainActivity));
+                return;
             }
 
             // The product id is stored in config because fillVentas reads it from there rather
@@ -521,7 +524,7 @@ namespace LorlaLio
             {
 
                 case Resource.Id.action_senddata:
-                    ThreadPool.QueueUserWorkItem(o => RunOnUiThread(() => Varios.SendLog()));
+                    ThreadPool.QueueUserWorkItem(o => Varios.SendLog());
                     break;
                 case Resource.Id.action_logout:
                     Varios.SetConfig("Logged", "false");

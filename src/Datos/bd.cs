@@ -71,6 +71,7 @@ namespace LorlaLio.Datos
 						}catch (Exception e)
 						{
 							Varios.WriteLog("Error - "+e.Message.ToString() );
+							OK = false;
 						}
 
 				}

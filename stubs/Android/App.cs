@@ -444,14 +444,27 @@ namespace Android.App
 
     public class PendingIntent : Java.Lang.Object
     {
+        static readonly Dictionary<Tuple<int, Type>, PendingIntent> kept = new Dictionary<Tuple<int, Type>, PendingIntent>();
         readonly Context context;
-        readonly Intent intent;
+        Intent intent;
 
         PendingIntent(Context context, Intent intent) { this.context = context; this.intent = intent; }
 
+        /// <summary>
+        /// As on Android, one pending intent is kept per request code and activity: asking again
+        /// gives the kept one, with its old extras unless UpdateCurrent replaces them.
+        /// </summary>
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent(context, intent);
+            lock (kept)
+            {
+                PendingIntent pending;
+                if (!kept.TryGetValue(Tuple.Create(requestCode, intent.Component), out pending))
+                    kept[Tuple.Create(requestCode, intent.Component)] = pending = new PendingIntent(context, intent);
+                else if (flags.HasFlag(PendingIntentFlags.UpdateCurrent))
+                    pending.intent = intent;
+                return pending;
+            }
         }
 
         internal void Send() { context.StartActivity(intent); }

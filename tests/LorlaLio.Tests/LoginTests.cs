@@ -34,14 +34,21 @@ namespace LorlaLio.Tests
         public void FailedLoginsSayWhy()
         {
             var wrongPassword = Run(Do("type editTextUsuario vendedor1", "type editTextPass otra", "tap buttonLog", "wait [toast]"));
-            var clockOff = Run("Asia/Kolkata", Login.Take(3), Do("wait [toast]"));
+            Scalar(Server.DatabasePath, "UPDATE Configuraciones SET VALOR = '0' WHERE CLAVE = 'MaxDescuadreMinutos'");
+            var clockOff = Run(Login.Take(3), Do("wait [toast]"));
             Server.StopTds();
             var serverDown = Run(Login.Take(3), Do("wait [toast]"));
+            Server.StartTds();
+            Scalar(Server.DatabasePath, "UPDATE Configuraciones SET VALOR = '10' WHERE CLAVE = 'MaxDescuadreMinutos'");
+            Scalar(Server.DatabasePath, "DROP VIEW View_AND_Ciclos");
+            var loadFails = Run(Login.Take(3), Do("wait [toast]", "show"));
 
             Assert.Contains("[toast] Usuario o contraseña erronea.", wrongPassword);
             Assert.Contains("[toast] Ajuste la hora de su dispositivo.", clockOff);
             Assert.Contains("[toast] Se ha producido un error. Intentelo de nuevo.", serverDown);
-            Assert.DoesNotContain("PVsActivity", wrongPassword + clockOff + serverDown);
+            Assert.Contains("[toast] Error en la carga de datos.", loadFails);
+            Assert.DoesNotContain("Bienvenido", loadFails);
+            Assert.DoesNotContain("PVsActivity", wrongPassword + clockOff + serverDown + loadFails);
         }
 
         [Fact]

@@ -23,6 +23,7 @@ namespace LorlaLio.Tests
         protected static readonly string[] ToMenu = Login.Concat(new[] { "row lista_PVs 0" }).Concat(MenuReady).ToArray();
         protected readonly string Home = Folder();
         protected readonly Server Server = new Server(Folder());
+        protected string Language = "es_CL.UTF-8";
 
         protected DeviceTest() { Server.Start(); }
 
@@ -44,7 +45,7 @@ namespace LorlaLio.Tests
                 StandardOutputEncoding = Encoding.UTF8,
             };
             start.EnvironmentVariables["HOME"] = Home;
-            start.EnvironmentVariables["LANG"] = "es_CL.UTF-8";
+            start.EnvironmentVariables["LANG"] = Language;
             start.EnvironmentVariables["TZ"] = timeZone;
             using (var device = Process.Start(start))
             {

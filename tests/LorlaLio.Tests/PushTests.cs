@@ -31,9 +31,10 @@ namespace LorlaLio.Tests
         [Fact]
         public void AMessageIsNotifiedAndOpensItsScreen()
         {
-            var output = Run(Login, Do("push message=Hola equipo zona=norte", "wait [notification]", "notification",
+            var output = Run(Login, Do("push zona=sur", "wait [notification]", "push message=Hola equipo zona=norte", "wait [notification] Cylato: Hola", "notification",
                 "wait [activity] NotificationActivity", "show", "tap button_notitication_menu", "wait [activity] PVsActivity"), LeaveToLogin);
 
+            Assert.Contains("[notification] Cylato: \n", output);
             Assert.Contains("[notification] Cylato: Hola equipo", output);
             Assert.Contains("textView_notitication_menu_title TextView \"Cylato\"\ntextView_notitication_menu_desc TextView \"Hola equipo\"", output);
             Assert.Contains("Last Msg: ", Config("LastMsg"));

@@ -52,10 +52,16 @@ namespace LorlaLio.Tests
             var output = Run(ToMenu, Do("wifi off"), Prepaid, Do("wifi on", "tap buttonPendientes", "wait buttonReportarVenta Button (disabled)", "wait buttonReportarVenta Button \"", "show"),
                 Do("wifi off"), Prepaid);
             var sent = Scalar(Server.DatabasePath, "SELECT count(*) FROM Ventas");
+            Server.StopTds();
+            var serverDown = Run(MenuReady, Do("wait [toast]"));
+            var keptWhileDown = Scalar(Local, "SELECT count(*) FROM TblVentas");
+            Server.StartTds();
             Run(MenuReady);
             Func<string, string> column = name => Convert.ToString(Scalar(Server.DatabasePath, "SELECT ifnull(" + name + ", 'NULL') FROM Ventas WHERE IDVenta = 1"));
 
             Assert.Equal(1L, sent);
+            Assert.Contains("[toast] Error - ENVIANDO VENTA AL SERVIDOR.", serverDown);
+            Assert.Equal(1L, keptWhileDown);
             Assert.Contains("buttonTramitadas", LastScreen(output));
             Assert.DoesNotContain("buttonPendientes", LastScreen(output));
             Assert.Equal(2L, Scalar(Server.DatabasePath, "SELECT count(*) FROM Ventas"));
@@ -89,6 +95,19 @@ namespace LorlaLio.Tests
             Assert.Contains("ven_txtIMEIKIT EditText \"\"\n", screens[3]);
             Assert.Contains("error: Debe empezar por 9.", phone);
             Assert.Equal(0L, Scalar(Local, "SELECT count(*) FROM TblVentas"));
+        }
+    }
+
+    public class MonthFirstSaleTests : DeviceTest
+    {
+        [Fact]
+        public void APickedDateIsValidWhenTheCultureReadsMonthsFirst()
+        {
+            Language = "en_US.UTF-8";
+            var output = Run(ToMenu, Do("tap buttonReportarVenta", "row listView1 1", "wait [activity] VentasActivity",
+                "tap ven_txtFechaNacimiento", "date 25/05/1990", "tap ven_btnEnviar", "show"));
+
+            Assert.Contains("ven_txtFechaNacimiento EditText \"25/05/1990\"\n", output);
         }
     }
 
