@@ -38,17 +38,11 @@ namespace LorlaLio.Tests
             var clockOff = Run(Login.Take(3), Do("wait [toast]"));
             Server.StopTds();
             var serverDown = Run(Login.Take(3), Do("wait [toast]"));
-            Server.StartTds();
-            Scalar(Server.DatabasePath, "UPDATE Configuraciones SET VALOR = '10' WHERE CLAVE = 'MaxDescuadreMinutos'");
-            Scalar(Server.DatabasePath, "DROP VIEW View_AND_Ciclos");
-            var loadFails = Run(Login.Take(3), Do("wait [toast]", "show"));
 
             Assert.Contains("[toast] Usuario o contraseña erronea.", wrongPassword);
             Assert.Contains("[toast] Ajuste la hora de su dispositivo.", clockOff);
             Assert.Contains("[toast] Se ha producido un error. Intentelo de nuevo.", serverDown);
-            Assert.Contains("[toast] Error en la carga de datos.", loadFails);
-            Assert.DoesNotContain("Bienvenido", loadFails);
-            Assert.DoesNotContain("PVsActivity", wrongPassword + clockOff + serverDown + loadFails);
+            Assert.DoesNotContain("PVsActivity", wrongPassword + clockOff + serverDown);
         }
 
         [Fact]

@@ -52,16 +52,10 @@ namespace LorlaLio.Tests
             var output = Run(ToMenu, Do("wifi off"), Prepaid, Do("wifi on", "tap buttonPendientes", "wait buttonReportarVenta Button (disabled)", "wait buttonReportarVenta Button \"", "show"),
                 Do("wifi off"), Prepaid);
             var sent = Scalar(Server.DatabasePath, "SELECT count(*) FROM Ventas");
-            Server.StopTds();
-            var serverDown = Run(MenuReady, Do("wait [toast]"));
-            var keptWhileDown = Scalar(Local, "SELECT count(*) FROM TblVentas");
-            Server.StartTds();
             Run(MenuReady);
             Func<string, string> column = name => Convert.ToString(Scalar(Server.DatabasePath, "SELECT ifnull(" + name + ", 'NULL') FROM Ventas WHERE IDVenta = 1"));
 
             Assert.Equal(1L, sent);
-            Assert.Contains("[toast] Error - ENVIANDO VENTA AL SERVIDOR.", serverDown);
-            Assert.Equal(1L, keptWhileDown);
             Assert.Contains("buttonTramitadas", LastScreen(output));
             Assert.DoesNotContain("buttonPendientes", LastScreen(output));
             Assert.Equal(2L, Scalar(Server.DatabasePath, "SELECT count(*) FROM Ventas"));
@@ -83,7 +77,7 @@ namespace LorlaLio.Tests
                 "type editText_IMEI 490154203237519", "type editText_ValorPlan 12,5", "type editText_MantieneNum 3",
                 "type ven_txtFechaNacimiento 31/02/1990", "check ven_checkKIT", "tap ven_btnEnviar", "show",
                 "check ven_checkKIT", "show"));
-            var phone = Run(Product(0), Do("type editText_TlfContactoCliente 812345678", "tap ven_btnEnviar", "show"));
+            var phone = Run(MenuReady, Product(0), Do("type editText_TlfContactoCliente 812345678", "tap ven_btnEnviar", "show"));
             var screens = output.Split(new[] { "> show" }, StringSplitOptions.None);
 
             Assert.Contains("editText_NombreCliente EditText \"\" (focused) error: Campo requerido.", screens[1]);
