@@ -459,8 +459,9 @@ namespace Android.App
             lock (kept)
             {
                 PendingIntent pending;
-                if (!kept.TryGetValue(Tuple.Create(requestCode, intent.Component), out pending))
-                    kept[Tuple.Create(requestCode, intent.Component)] = pending = new PendingIntent(context, intent);
+                var key = Tuple.Create(requestCode, intent.Component);
+                if (!kept.TryGetValue(key, out pending))
+                    kept[key] = pending = new PendingIntent(context, intent);
                 else if (flags.HasFlag(PendingIntentFlags.UpdateCurrent))
                     pending.intent = intent;
                 return pending;

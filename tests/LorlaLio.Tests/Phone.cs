@@ -35,7 +35,7 @@ namespace LorlaLio.Tests
         }
 
         /// <summary>Starts the device, types the commands and quits; returns what it printed.</summary>
-        protected string Run(string timeZone, params IEnumerable<string>[] commands)
+        protected string Run(params IEnumerable<string>[] commands)
         {
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Device.exe") + "\"")
             {
@@ -46,7 +46,7 @@ namespace LorlaLio.Tests
             };
             start.EnvironmentVariables["HOME"] = Home;
             start.EnvironmentVariables["LANG"] = Language;
-            start.EnvironmentVariables["TZ"] = timeZone;
+            start.EnvironmentVariables["TZ"] = "America/Santiago";
             using (var device = Process.Start(start))
             {
                 using (var input = new StreamWriter(device.StandardInput.BaseStream, new UTF8Encoding(false)))
@@ -57,8 +57,6 @@ namespace LorlaLio.Tests
                 return output;
             }
         }
-
-        protected string Run(params IEnumerable<string>[] commands) { return Run("America/Santiago", commands); }
 
         protected static string[] Do(params string[] commands) { return commands; }
 
