@@ -206,10 +206,10 @@ namespace LorlaLio
                                     // The code below works out device time and compares it with
                                     // FechaServer.
                                     TimeZoneInfo localTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TimeZoneInfo.Local.Id);
-                                    TimeZoneInfo holidayEveTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Europe/Amsterdam");
+                                    TimeZoneInfo amsterdamTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Europe/Amsterdam");
 
                                     DateTime localDateTime = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, localTimeZone);
-                                    DateTime holidayEveDateTime = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, holidayEveTimeZone);
+                                    DateTime amsterdamDateTime = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, amsterdamTimeZone);
 
                                     // Converting to local time and then removing the base offset,
                                     // plus one extra hour during daylight saving, brings the value
@@ -224,23 +224,23 @@ namespace LorlaLio
                                         localDateTime = localDateTime.Add(-localTimeZone.BaseUtcOffset).AddHours(-1);
                                     }
 
-                                    // Same adjustment for Europe/Amsterdam; holidayEveDateTime is
+                                    // Same adjustment for Europe/Amsterdam; amsterdamDateTime is
                                     // not used after this point.
-                                    if (!holidayEveTimeZone.IsDaylightSavingTime(DateTime.Now))
+                                    if (!amsterdamTimeZone.IsDaylightSavingTime(DateTime.Now))
                                     {
-                                        holidayEveDateTime = holidayEveDateTime.AddHours(-holidayEveTimeZone.BaseUtcOffset.Hours);
+                                        amsterdamDateTime = amsterdamDateTime.AddHours(-amsterdamTimeZone.BaseUtcOffset.Hours);
                                     }
                                     else
                                     {
-                                        holidayEveDateTime = holidayEveDateTime.AddHours(-holidayEveTimeZone.BaseUtcOffset.Hours - 1);
+                                        amsterdamDateTime = amsterdamDateTime.AddHours(-amsterdamTimeZone.BaseUtcOffset.Hours - 1);
                                     }
 
                                     Context context = Android.App.Application.Context;
-                                    String appPath = context.Resources.GetString(Resource.String.ApplicationName);
+                                    String appName = context.Resources.GetString(Resource.String.ApplicationName);
 
                                     // Each user gets their own log file,
                                     // "<ApplicationName>-Log_<IDUsuario>.txt".
-                                    Varios.LogActual = appPath + "-Log_" + user.IDUsuario.ToString() + ".txt";
+                                    Varios.LogActual = appName + "-Log_" + user.IDUsuario.ToString() + ".txt";
 
                                     DateTime serverDateTimeMin = user.FechaServer;
                                     // The allowed clock drift comes from the server config. Both

@@ -401,14 +401,14 @@ namespace LorlaLio
                     reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
-                        View_AND_Ciclos swActual = new View_AND_Ciclos();
+                        View_AND_Ciclos ciclo = new View_AND_Ciclos();
 
                         // A NULL id comes back as "" from ToString and makes Convert.ToInt32
                         // throw.
-                        swActual.IDCiclo = Convert.ToInt32(reader["IDCiclo"].ToString());
-                        swActual.Ciclo = reader["Ciclo"].ToString();
+                        ciclo.IDCiclo = Convert.ToInt32(reader["IDCiclo"].ToString());
+                        ciclo.Ciclo = reader["Ciclo"].ToString();
 
-                        InfoMain.Add(swActual);
+                        InfoMain.Add(ciclo);
                     }
                     reader.Close();
                 }
@@ -431,13 +431,13 @@ namespace LorlaLio
                     reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
-                        View_AND_PVs swActual = new View_AND_PVs();
+                        View_AND_PVs pv = new View_AND_PVs();
 
-                        swActual.IDPV = Convert.ToInt32(reader["IDPV"].ToString());
-                        swActual.PV = reader["PV"].ToString();
-                        swActual.IDSuperior = Convert.ToInt32(reader["IDSuperior"].ToString());
+                        pv.IDPV = Convert.ToInt32(reader["IDPV"].ToString());
+                        pv.PV = reader["PV"].ToString();
+                        pv.IDSuperior = Convert.ToInt32(reader["IDSuperior"].ToString());
 
-                        InfoMain.Add(swActual);
+                        InfoMain.Add(pv);
                     }
                     reader.Close();
                 }
@@ -460,16 +460,16 @@ namespace LorlaLio
                     reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
-                        View_AND_Productos swActual = new View_AND_Productos();
+                        View_AND_Productos producto = new View_AND_Productos();
 
 
-                        swActual.IDProducto = Convert.ToInt32(reader["IDProducto"].ToString());
-                        swActual.Producto = reader["Producto"].ToString();
+                        producto.IDProducto = Convert.ToInt32(reader["IDProducto"].ToString());
+                        producto.Producto = reader["Producto"].ToString();
                         // NULL promo columns come back as empty strings, not null.
-                        swActual.RequeridosPromo = reader["RequeridosPromo"].ToString();
-                        swActual.OpcionalesPromo = reader["OpcionalesPromo"].ToString();
+                        producto.RequeridosPromo = reader["RequeridosPromo"].ToString();
+                        producto.OpcionalesPromo = reader["OpcionalesPromo"].ToString();
                         
-                        InfoMain.Add(swActual);
+                        InfoMain.Add(producto);
                     }
                     reader.Close();
                 }
@@ -492,12 +492,12 @@ namespace LorlaLio
                     reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
-                        View_AND_Usuarios swActual = new View_AND_Usuarios();
+                        View_AND_Usuarios usuario = new View_AND_Usuarios();
 
-                        swActual.IDUsuario = Convert.ToInt32(reader["IDUsuario"].ToString());
-                        swActual.NomApe = reader["NomApe"].ToString();
-                        swActual.IDPuesto = Convert.ToInt32(reader["IDPuesto"].ToString());
-                        InfoMain.Add(swActual);
+                        usuario.IDUsuario = Convert.ToInt32(reader["IDUsuario"].ToString());
+                        usuario.NomApe = reader["NomApe"].ToString();
+                        usuario.IDPuesto = Convert.ToInt32(reader["IDPuesto"].ToString());
+                        InfoMain.Add(usuario);
                     }
                     reader.Close();
                 }
@@ -552,7 +552,7 @@ namespace LorlaLio
 							// @p0 is always AppVersion. The fields in campos then take @p1, @p2
 							// and so on, in the order they appear.
 							string auxCabecera = "EXEC [dbo].[InsertarVenta] @VersionApp = @p0, ";
-							string auxParams = "";
+							string separador = "";
 							// The order and names in campos decide the named arguments of
 							// InsertarVenta. Each name must also exist as a column in TblVentas,
 							// or the reader lookup throws.
@@ -561,7 +561,7 @@ namespace LorlaLio
 								// Brackets are removed both from the argument name and from the
 								// column lookup. For example, "[Plan]" becomes "@Plan" and reads
 								// column "Plan".
-								auxCabecera = auxCabecera + auxParams + "@" + Varios.campos[i].Replace("[","").Replace("]","") + " = ";
+								auxCabecera = auxCabecera + separador + "@" + Varios.campos[i].Replace("[","").Replace("]","") + " = ";
 								// An empty value is written as a literal NULL and uses up no @p
 								// index. For example, if IDPV is empty and IDUsuario holds "7",
 								// the text becomes "@IDPV =  NULL,@IDUsuario =  @p1", and valores
@@ -578,7 +578,7 @@ namespace LorlaLio
 
 								// The comma is set after the first field, so no separator comes
 								// before the first argument.
-								auxParams = ",";
+								separador = ",";
 								} 
 
 							try 

@@ -286,7 +286,7 @@ namespace LorlaLio
                 if (tempId != "Enviar")
                 {
                     View view = trController.GetChildAt(1);
-                    var temp = view.GetType().ToString();
+                    var tipoVista = view.GetType().ToString();
                     if (aux2 != null)
                     {
                         CreateRow = true;
@@ -296,7 +296,7 @@ namespace LorlaLio
                         CreateRow = true;
                         if (view != null)
                         {
-                            switch (temp)
+                            switch (tipoVista)
                             {
                                 case "Android.Widget.EditText":
                                     EditText vista = (EditText)trController.GetChildAt(1);
@@ -374,8 +374,8 @@ namespace LorlaLio
                     View view = trController.GetChildAt(1);
                     if (view != null)
                     {
-                        var temp = view.GetType().ToString();
-                        switch (temp)
+                        var tipoVista = view.GetType().ToString();
+                        switch (tipoVista)
                         {
                             case "Android.Widget.EditText":
                                 EditText vista = (EditText)trController.GetChildAt(1);
@@ -418,11 +418,11 @@ namespace LorlaLio
                         View view = trController.GetChildAt(1);
                         if (view != null)
                         {
-                            var calss = view.GetType().ToString();
+                            var tipoVista = view.GetType().ToString();
                             var valoraux = trController.Tag.ToString();
                             sql = sql + "," + valoraux;
                             string valor = "";
-                            switch (calss)
+                            switch (tipoVista)
                             {
                                 case "Android.Widget.EditText":
                                     EditText vistaEditText = (EditText)trController.GetChildAt(1);

@@ -68,16 +68,16 @@ namespace LorlaLio.Datos
 		void view_Click (object sender, EventArgs e)
 		{
 			// This is emulating the onListItemClick callback
-			var index = ((View)sender).FindViewById<TextView>(Resource.Id.productosNombre) ;
-			string IdProducto = index.Tag.ToString();
+			var desc = ((View)sender).FindViewById<TextView>(Resource.Id.productosNombre) ;
+			string IdProducto = desc.Tag.ToString();
 
-			Intent activityB = new Intent (_activity, typeof(VentasActivity));
-			activityB.PutExtra("IDProducto", IdProducto);
+			Intent intent = new Intent (_activity, typeof(VentasActivity));
+			intent.PutExtra("IDProducto", IdProducto);
 
 			// This screen closes before sales entry opens, so Back does not return to the product
 			// list.
 			_activity.Finish ();
-			_activity.StartActivity (activityB);
+			_activity.StartActivity (intent);
 		}
 	}
 }
