@@ -67,7 +67,7 @@ namespace LorlaLio
 						cmd.Parameters.AddWithValue("@IDUsuario", (object)IDUsuario ?? DBNull.Value);
 						cmd.Parameters.AddWithValue("@RegistrationId", (object)registrationId ?? DBNull.Value);
 
-						var result = cmd.ExecuteNonQuery();
+						cmd.ExecuteNonQuery();
 					}
 				}
 			}
@@ -94,7 +94,7 @@ namespace LorlaLio
 						cmd.CommandText = sCommand;
 						cmd.Parameters.AddWithValue("@IDUsuario", (object)IDUsuario ?? DBNull.Value);
 						cmd.Parameters.AddWithValue("@RegistrationId", (object)registrationId ?? DBNull.Value);
-						var result = cmd.ExecuteScalar();
+						cmd.ExecuteScalar();
 					}
 				}
 			}

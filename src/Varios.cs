@@ -397,8 +397,7 @@ namespace LorlaLio
                 using (SqliteCommand cmd = conn.CreateCommand())
                 {
                     cmd.CommandText = "SELECT IDCiclo, Ciclo FROM [View_AND_Ciclos]";
-                    SqliteDataReader reader = null;
-                    reader = cmd.ExecuteReader();
+                    SqliteDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
                         View_AND_Ciclos ciclo = new View_AND_Ciclos();
@@ -427,8 +426,7 @@ namespace LorlaLio
                 using (SqliteCommand cmd = conn.CreateCommand())
                 {
                     cmd.CommandText = "SELECT IDPV, PV, IDSuperior FROM [View_AND_PVs]";
-                    SqliteDataReader reader = null;
-                    reader = cmd.ExecuteReader();
+                    SqliteDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
                         View_AND_PVs pv = new View_AND_PVs();
@@ -456,8 +454,7 @@ namespace LorlaLio
                 using (SqliteCommand cmd = conn.CreateCommand())
                 {
                     cmd.CommandText = "SELECT IDProducto, Producto, RequeridosPromo, OpcionalesPromo FROM View_AND_Productos";
-                    SqliteDataReader reader = null;
-                    reader = cmd.ExecuteReader();
+                    SqliteDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
                         View_AND_Productos producto = new View_AND_Productos();
@@ -488,8 +485,7 @@ namespace LorlaLio
                 using (SqliteCommand cmd = conn.CreateCommand())
                 {
                     cmd.CommandText = "SELECT     IDUsuario, NomApe, IDPuesto FROM         View_AND_Usuarios";
-                    SqliteDataReader reader = null;
-                    reader = cmd.ExecuteReader();
+                    SqliteDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
                         View_AND_Usuarios usuario = new View_AND_Usuarios();
@@ -804,7 +800,7 @@ namespace LorlaLio
 					    AgregarParametro(cmd, "@Clave", Clave ?? "");
 						object res = cmd.ExecuteScalar();
 						if(res!=null)
-							DatosConfig = cmd.ExecuteScalar().ToString();
+							DatosConfig = res.ToString();
 						else
 							DatosConfig = "";
     					}

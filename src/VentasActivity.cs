@@ -128,9 +128,8 @@ namespace LorlaLio
                     // Accepts digits with an optional fractional part, such as "1500" or "9.99",
                     // and rejects signs, commas and "1.".
                     var rgx = new System.Text.RegularExpressions.Regex("^[0-9]\\d*(\\.\\d+)?$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Compiled);
-                    string what = ed.Text;
 
-                    if (!rgx.IsMatch(what))
+                    if (!rgx.IsMatch(ed.Text))
                     {
                         ed.Error = ed.Error + mensaje + "\n";
                         huboError = true;
@@ -369,8 +368,6 @@ namespace LorlaLio
                 for (int i2 = 0; i2 < tableLayoutVenta.ChildCount; i2++)
                 {
                     TableRow trController = (TableRow)tableLayoutVenta.GetChildAt(i2);
-                    var tempId = trController.Tag.ToString();
-                    var auxString = Array.Find(CamposRequeridos, s => s.Equals(tempId));
                     View view = trController.GetChildAt(1);
                     if (view != null)
                     {
@@ -379,17 +376,12 @@ namespace LorlaLio
                         {
                             case "Android.Widget.EditText":
                                 EditText vista = (EditText)trController.GetChildAt(1);
-                                string valor = vista.Text;
                                 Error = ValidaCaja(vista);
                                 if (Error && NumeroError == 0)
                                 {
                                     vista.RequestFocus();
                                     NumeroError++;
                                 }
-                                break;
-                            case "Android.Widget.Spinner":
-                                Spinner vistaSpinner = (Spinner)trController.GetChildAt(1);
-                                int valorSpinner = (int)vistaSpinner.SelectedItemId;
                                 break;
                             default:
                                 break;

@@ -62,7 +62,7 @@ namespace LorlaLio.Datos
 
         void view_Click(object sender, EventArgs e)
         {
-            TextView tv = (TextView)((View)sender).FindViewById<TextView>(Resource.Id.textView2);
+            TextView tv = ((View)sender).FindViewById<TextView>(Resource.Id.textView2);
 
             string[] pv = tv.Tag.ToString().Split('_');
 

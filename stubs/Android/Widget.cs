@@ -190,7 +190,6 @@ namespace Android.Widget
 
         public int SelectedItemPosition { get; protected set; }
 
-        public long SelectedItemId { get { return Adapter == null || Adapter.Count == 0 ? long.MinValue : Adapter.GetItemId(SelectedItemPosition); } }
 
         public Java.Lang.Object GetItemAtPosition(int position) { return Adapter.GetItem(position); }
 
